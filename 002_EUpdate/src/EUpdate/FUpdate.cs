@@ -258,10 +258,10 @@ namespace EUpdate
 
         private string GetPathInStartupFolder( string path )
         {
-            string basePath = Path.GetFullPath( Application.StartupPath ).TrimEnd( '\\' ) + "\\";
+            string basePath = Path.GetFullPath( Application.StartupPath ).TrimEnd( Path.DirectorySeparatorChar ) + Path.DirectorySeparatorChar;
             string fullPath = Path.GetFullPath( path );
 
-            if( !( fullPath.TrimEnd( '\\' ) + "\\" ).StartsWith( basePath, StringComparison.OrdinalIgnoreCase ) )
+            if( !( fullPath.TrimEnd( Path.DirectorySeparatorChar ) + Path.DirectorySeparatorChar ).StartsWith( basePath, StringComparison.OrdinalIgnoreCase ) )
             {
                 throw new InvalidDataException( "更新ファイルのパスが不正です。" );
             }
