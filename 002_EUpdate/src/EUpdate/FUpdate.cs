@@ -144,8 +144,9 @@ namespace EUpdate
                     }
                 }
             }
-            catch
+            catch( Exception ex )
             {
+                MessageBox.Show( "更新に失敗しました。\n" + ex.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error );
                 Close();
             }
         }
@@ -158,7 +159,18 @@ namespace EUpdate
                 string strFilePath = file[1].Split( new string[]{ "/update" }, StringSplitOptions.None )[1];
 
                 WebClient wc = new WebClient();
-                byte[] arrFileData = wc.DownloadData( file[1] );
+                byte[] arrFileData;
+                try
+                {
+                    arrFileData = wc.DownloadData( file[1] );
+                }
+                catch( WebException ex )
+                {
+                    this.timerUpdate.Stop();
+                    MessageBox.Show( "更新に失敗しました。\n" + ex.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error );
+                    Close();
+                    return;
+                }
 
                 // ディレクトリ作成
                 CreateDirectory( strFilePath );

@@ -46,8 +46,13 @@ namespace EUpdate
                 else if( Process.GetProcessesByName("Eitango8K").Length >= 1 )
                 {
                     MessageBox.Show( "「英単語8000」が起動しているためアップデートができません。\n「英単語8000」を終了させてから、再度アップデートを実行してください。", "英単語8000 - アップデート", MessageBoxButtons.OK, MessageBoxIcon.Asterisk );
-                    ShowWindow( Process.GetProcessesByName("Eitango8K")[0].MainWindowHandle, SW_NORMAL);
-                    SetForegroundWindow( Process.GetProcessesByName("Eitango8K")[0].MainWindowHandle);
+                    // メッセージ表示中に終了されていれば、前面に出すものは無い
+                    Process[] arrProcesses = Process.GetProcessesByName("Eitango8K");
+                    if( arrProcesses.Length >= 1 )
+                    {
+                        ShowWindow( arrProcesses[0].MainWindowHandle, SW_NORMAL);
+                        SetForegroundWindow( arrProcesses[0].MainWindowHandle);
+                    }
                     return;
                 }
 
